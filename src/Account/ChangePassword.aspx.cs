@@ -15,5 +15,13 @@ namespace Test.Account
         protected void Page_Load(object sender, EventArgs e)
         {
         }
+
+        /// <summary>
+        /// Mono's ChangePassword control does not go to its SuccessPageUrl by itself.
+        /// </summary>
+        protected void ChangeUserPassword_ChangedPassword(object sender, EventArgs e)
+        {
+            Response.Redirect(ChangeUserPassword.SuccessPageUrl);
+        }
     }
 }

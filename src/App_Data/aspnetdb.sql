@@ -1,0 +1,21 @@
+create table Users (
+    pId char(36) not null primary key,
+    Username varchar(255) not null,
+    ApplicationName varchar(255) not null,
+    Email varchar(128),
+    Comment varchar(255),
+    Password varchar(128) not null,
+    PasswordQuestion varchar(255),
+    PasswordAnswer varchar(255),
+    IsApproved bit,
+    LastActivityDate datetime,
+    LastLoginDate datetime,
+    LastPasswordChangedDate datetime,
+    CreationDate datetime,
+    IsLockedOut bit,
+    LastLockedOutDate datetime,
+    FailedPasswordAttemptCount integer,
+    FailedPasswordAttemptWindowStart datetime,
+    FailedPasswordAnswerAttemptCount integer,
+    FailedPasswordAnswerAttemptWindowStart datetime
+);
