@@ -22,6 +22,9 @@ class SqlServer
 
     static string database;
 
+    // SQLite runs one statement at a time, whichever connection sends it.
+    static readonly object OneAtATime = new object();
+
     static void Main(string[] args)
     {
         database = "Data Source=" + args[1] + ";version=3";
@@ -201,8 +204,7 @@ class SqlServer
 
     static void Execute(string sql, Dictionary<string, object> parameters, Action<IDataReader> read)
     {
-        // One statement at a time, whichever connection sends it.
-        lock (Collation)
+        lock (OneAtATime)
         using (var connection = new SqliteConnection(database))
         {
             connection.Open();
