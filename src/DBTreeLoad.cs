@@ -106,8 +106,9 @@ namespace Test
         public void LoadFromDataTable(TreeView tv)
         {
             DataAccess d = new DataAccess();            
-            // The root value is selected as an extra first column so Rows[0][0] gives the root
-            // text; "]" is doubled so the table name stays inside its brackets.
+            // The root value is selected as an extra first column so every row holds the root
+            // text under the root's column; "]" is doubled so the table name stays inside its
+            // brackets.
             string sql = "select '" + GetRootValue() + "' as " + GetRootName() + ", * from [" + TableName.Replace("]", "]]") + "]";
             string where = "";
             string valuePath = "";
@@ -115,8 +116,8 @@ namespace Test
 
             mtbl = d.ExecuteSelectStatement(sql, where);
 
-            // Needs at least one row; an empty table throws here.
-            node.Text = mtbl.Rows[0][0].ToString();
+            // An empty table gives a tree with just the root.
+            node.Text = GetRootValue();
             tv.Nodes.Add(node);
 
             for (int i = 0; i < mtbl.Rows.Count; i++)

@@ -40,13 +40,18 @@ namespace Test
             command.CommandText = szselect;
             command.Connection = connection;
 
-            // CloseConnection closes the connection once the reader is done loading.
-            DT.Load(command.ExecuteReader(CommandBehavior.CloseConnection));
+            try
+            {
+                // CloseConnection closes the connection once the reader is done loading.
+                DT.Load(command.ExecuteReader(CommandBehavior.CloseConnection));
 
-            // The table is named after the whole query text.
-            DT.TableName = p_sztable;
-
-            connection.Close();
+                // The table is named after the whole query text.
+                DT.TableName = p_sztable;
+            }
+            finally
+            {
+                connection.Close();
+            }
 
             return DT;
         }

@@ -23,11 +23,12 @@ namespace Test
 
             try
             {
-                // Any load error is swallowed and the tree stays partly filled or empty.
+                // A load error shows as an error page, not as a partly filled or empty tree.
                 d.LoadFromDataTable(tvTest);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                throw new HttpException(500, "Table_1 could not be loaded as a tree.", ex);
             }
         }
     }

@@ -78,6 +78,7 @@ namespace Test.Tests
             Assert.Equal("/WebForm1.aspx", (await Register(SiteTests.Client(), NewUser(), returnUrl: "/WebForm1.aspx")).Path);
             Assert.Equal("/", (await Register(SiteTests.Client(), NewUser(), returnUrl: "//other.example/")).Path);
             Assert.Equal("/", (await Register(SiteTests.Client(), NewUser(), returnUrl: "/\\other.example/")).Path);
+            Assert.Equal("/", (await Register(SiteTests.Client(), NewUser(), returnUrl: "~//127.0.0.1:8080/WebForm1.aspx")).Path);
         }
 
         [Fact]

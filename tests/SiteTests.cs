@@ -41,6 +41,18 @@ namespace Test.Tests
                 .Select(node => new string(' ', node.Groups[1].Value.Count(c => c == '_')) + node.Groups[2].Value));
             Assert.Equal("Menu\n Company\n  Acme\n   Rate\n    120\n   INV-1001\n    Service\n     Design\n     Hosting\n"
                 + "   INV-1002\n    Service\n     Support\n  Globex\n   Rate\n    95\n   INV-2001\n    Service\n     Consulting", tree);
+
+            // A failed load shows as an error, not as a partial tree.
+            var data = new DataAccess();
+            data.ExecuteSelectStatement("alter table Table_1 rename column services to service", "");
+            try
+            {
+                Assert.Equal(HttpStatusCode.InternalServerError, (await Client().GetAsync("WebForm1.aspx")).StatusCode);
+            }
+            finally
+            {
+                data.ExecuteSelectStatement("alter table Table_1 rename column service to services", "");
+            }
         }
     }
 }

@@ -18,8 +18,8 @@ namespace Test.Account
         }
 
         /// <summary>
-        /// Accepts "~/..." and rooted paths like "/a" but rejects "//host" and "/\host", which
-        /// browsers treat as another host, and any control character.
+        /// Accepts "~/..." and rooted paths like "/a" but rejects "//host" and "/\host", also after
+        /// "~", which browsers treat as another host, and any control character.
         /// </summary>
         private static bool IsLocalUrl(string url)
         {
@@ -31,7 +31,7 @@ namespace Test.Account
                     return false;
             }
             if (url.StartsWith("~/", StringComparison.Ordinal))
-                return true;
+                url = url.Substring(1);
             // A lone "/" is allowed; a second character of '/' or '\' is refused.
             return url[0] == '/' && (url.Length == 1 || (url[1] != '/' && url[1] != '\\'));
         }
